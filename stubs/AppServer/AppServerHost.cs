@@ -141,8 +141,9 @@ namespace AppServer
         {
             MethodInfo operation = operations[request.Headers.Action];
             Type[] knownTypes = operation.GetCustomAttributes<ServiceKnownTypeAttribute>().Select(a => a.Type).ToArray();
-            ParameterInfo[] inputs = operation.GetParameters().Where(p => !p.IsOut).ToArray();
-            object[] args = new object[operation.GetParameters().Length];
+            ParameterInfo[] parameters = operation.GetParameters();
+            ParameterInfo[] inputs = parameters.Where(p => !p.IsOut).ToArray();
+            object[] args = new object[parameters.Length];
             using (XmlDictionaryReader reader = request.GetReaderAtBodyContents())
             {
                 reader.ReadStartElement(operation.Name, Namespace);
