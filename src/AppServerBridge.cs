@@ -46,7 +46,7 @@ namespace AppServerBridge
         /// <summary>
         /// Replaced as a whole by Set_Appserver, including during a reconnect. The contract
         /// requires a session, so a new channel starts unauthenticated until ProgramLogin runs on
-        /// it.
+        /// it. Set_Appserver aborts the old channel first.
         /// </summary>
         private ServiceReference.IAppServerWcfContract com;
         /// <summary>
@@ -93,6 +93,8 @@ namespace AppServerBridge
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (com != null)
+                ((System.ServiceModel.IClientChannel)com).Abort();
             com = new ServiceWrapper<ServiceReference.IAppServerWcfContract>(valueA, valueB).Channel;
             
         }

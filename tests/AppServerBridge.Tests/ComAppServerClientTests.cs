@@ -1,5 +1,6 @@
 using System;
 using System.Net;
+using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Runtime.InteropServices;
 using System.Threading;
@@ -173,6 +174,12 @@ namespace AppServerBridge.Tests
             using (AppServerHost server = StartServer())
             {
                 ComAppServerClient client = LogIn(server);
+                client.Set_Appserver("localhost", server.Port.ToString());
+                object dataOut;
+                string error;
+                client.ProgramLogin(new object[] { "usuario", "clave" }, out dataOut, out error);
+                Assert.Single(IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpConnections(),
+                    c => c.RemoteEndPoint.Port == server.Port && c.State == TcpState.Established);
                 client.Dispose();
                 COMException ex = Assert.Throws<COMException>(() => client.BuscarFechaServidor());
                 Assert.StartsWith("System.ObjectDisposedException", ex.Message);
