@@ -410,10 +410,10 @@ namespace AppServerBridge
                 // Saved before the cast, so even input that fails the cast is what a later
                 // reconnect will replay.
                 g_data_in = p_data_in;
-                object[] dataInIN = (object[])p_data_in;
-                object[] dataOutON;
-                Int32 IntRetorno = com.ProgramLogin(dataInIN, out dataOutON, out p_txtError);
-                p_data_out = dataOutON;
+                object[] dataIn = (object[])p_data_in;
+                object[] dataOut;
+                Int32 IntRetorno = com.ProgramLogin(dataIn, out dataOut, out p_txtError);
+                p_data_out = dataOut;
                 return IntRetorno;
             }
             catch (System.ServiceModel.FaultException ex)
