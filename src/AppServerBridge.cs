@@ -566,8 +566,7 @@ namespace AppServerBridge
                 // Input must be an object[]. Otherwise the catch-all turns the cast failure into a
                 // COMException.
                 object[] codeTemp = (object[])pDataIN;
-                Int32 IntRetorno = com.GenerarRMT(codeTemp);
-                return IntRetorno;
+                return com.GenerarRMT(codeTemp);
             }
             catch (System.ServiceModel.FaultException ex)
             {
